@@ -131,12 +131,13 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Entrada("AS_GetRecords", ProviderName, Count, Options, CommandText, Params);
-            if (!paquetes.ContainsKey(ProviderName))
+            object paquete;
+            if (!paquetes.TryGetValue(ProviderName, out paquete))
             {
                 throw new FaultException("unknown provider: " + ProviderName);
             }
             RecsOut = 1;
-            return paquetes[ProviderName];
+            return paquete;
         }
 
         public object AS_GetProviderNames()
