@@ -64,14 +64,18 @@ namespace KNmViaesBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Every call builds a new channel, and later calls go through it, not through the
-            // previous one.
+            // Every call builds a new channel, and later calls go through it. Once it stands, the
+            // previous one is aborted, which also ends its session on the server.
+            IKNmViaesWCF anterior = com;
             com = new KactusDiscovery.ServiceWrapper<IKNmViaesWCF>(valueA, valueB).Channel;
+            if (anterior != null)
+                ((IClientChannel)anterior).Abort();
         }
 
         /// <summary>
-        /// A communication failure or timeout leads to one reconnect and one retry. An exception
-        /// thrown by the retry reaches the caller unwrapped, not as a COMException.
+        /// A communication failure leads to one reconnect and one retry. An exception thrown by the
+        /// retry reaches the caller unwrapped, not as a COMException. A timeout is reported with
+        /// Message and not retried, as the server may have applied the delta already.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount,ref object OwnerData)
         {
@@ -101,12 +105,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (res == null)
-                    return DBNull.Value;
-                else
-                    return res;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -116,7 +115,7 @@ namespace KNmViaesBD
 
         /// <summary>
         /// Normalizes the COM arguments before the call, then retries once after a communication
-        /// failure or timeout, the same way AS_ApplyUpdates does.
+        /// failure or timeout. An exception thrown by the retry reaches the caller unwrapped.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
@@ -548,8 +547,9 @@ namespace KNmViaesBD
         }
 
         /// <summary>
-        /// Retries once after a communication failure or timeout, casting pDataIN again on the
-        /// retry. An exception thrown by the retry reaches the caller unwrapped.
+        /// Retries once after a communication failure, casting pDataIN again on the retry. An
+        /// exception thrown by the retry reaches the caller unwrapped. A timeout is reported with
+        /// Message and not retried, as the statement may have run on the server already.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT,out string pStError)
         {
@@ -580,14 +580,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] data1;
-                object[] res1;
-                int c1;
-                data1 = (object[])pDataIN;
-                c1 = com.EjecutarSQL(data1, out res1, out pStError);
-                pDataOUT = res1;
-                return c1;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -180,11 +180,8 @@ namespace KNmViaesBD.Tests
         public void SesionPerdida_ReconectaYEntraDeNuevo()
         {
             Conectar();
-            PerderSesion();
-            Assert.Equal(0, kn.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-            Assert.Equal(new object[] { "SELECT 1" }, datos);
-
-            // The new session has no packets, so the retry's fault reaches the caller unwrapped.
+            // Mono reports a lost session as a timeout. The new session has no packets, so the
+            // retry's fault reaches the caller unwrapped.
             PerderSesion();
             FaultException ex = Assert.ThrowsAny<FaultException>(() => GetRecords("dspA", DBNull.Value));
             Assert.Equal("unknown provider: dspA", ex.Message);
@@ -204,7 +201,19 @@ namespace KNmViaesBD.Tests
             Conectar();
             Assert.Equal(1, kn.ProgramLogin(new object[] { "ana", "" }, out datos, out error));
             PerderSesion();
-            Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error)).Message);
+            Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => GetRecords("dspA", DBNull.Value)).Message);
+        }
+
+        [Fact]
+        public void Timeout_NoReenviaCambiosNiSentencias()
+        {
+            int errores;
+            Conectar();
+            PerderSesion();
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error)).Message);
+            Conectar();
+            PerderSesion();
+            Assert.Equal("", Imprime(() => Assert.Throws<COMException>(() => kn.AS_ApplyUpdates("dspA", "<DATAPACKET/>", -1, out errores, ref owner))));
         }
 
         [Fact]
