@@ -38,7 +38,7 @@ namespace KNmViaesBD
         /// This text is appended to the exception type name when a call is not retried after a
         /// timeout or communication failure.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
         public KNmViaes()
@@ -75,7 +75,7 @@ namespace KNmViaesBD
         /// <summary>
         /// A communication failure leads to one reconnect and one retry. An exception thrown by the
         /// retry reaches the caller unwrapped, not as a COMException. A timeout is reported with
-        /// Message and not retried, as the server may have applied the delta already.
+        /// MensajeInactividad and not retried, as the server may have applied the delta already.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount,ref object OwnerData)
         {
@@ -105,7 +105,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -202,7 +202,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -211,7 +211,8 @@ namespace KNmViaesBD
         }
 
         /// <summary>
-        /// Retries once only after a communication failure. A timeout is reported with Message.
+        /// Retries once only after a communication failure. A timeout is reported with
+        /// MensajeInactividad.
         /// </summary>
         public object AS_GetProviderNames()
         {
@@ -230,7 +231,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -239,7 +240,8 @@ namespace KNmViaesBD
         }
 
         /// <summary>
-        /// Retries once only after a communication failure. A timeout is reported with Message.
+        /// Retries once only after a communication failure. A timeout is reported with
+        /// MensajeInactividad.
         /// </summary>
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
@@ -258,7 +260,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -267,7 +269,8 @@ namespace KNmViaesBD
         }
 
         /// <summary>
-        /// Retries once only after a communication failure. A timeout is reported with Message.
+        /// Retries once only after a communication failure. A timeout is reported with
+        /// MensajeInactividad.
         /// </summary>
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
@@ -286,7 +289,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -313,7 +316,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -364,7 +367,7 @@ namespace KNmViaesBD
 
         /// <summary>
         /// A Null variant is sent as { "" }. This call never reconnects, and communication failures
-        /// and timeouts are both reported with Message.
+        /// and timeouts are both reported with MensajeInactividad.
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
@@ -392,11 +395,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -419,11 +422,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -446,11 +449,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -477,11 +480,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -506,11 +509,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -534,11 +537,11 @@ namespace KNmViaesBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -549,7 +552,7 @@ namespace KNmViaesBD
         /// <summary>
         /// Retries once after a communication failure, casting pDataIN again on the retry. An
         /// exception thrown by the retry reaches the caller unwrapped. A timeout is reported with
-        /// Message and not retried, as the statement may have run on the server already.
+        /// MensajeInactividad and not retried, as the statement may have run on the server already.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT,out string pStError)
         {
@@ -580,7 +583,7 @@ namespace KNmViaesBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
