@@ -500,8 +500,7 @@ namespace KNmViaesBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int c = com.GenerarRMT(pData);
-                return c;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ex)
             {
@@ -573,13 +572,10 @@ namespace KNmViaesBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] data1;
-                object[] res1;
-                int c1;
-                data1 = (object[])pDataIN;
-                c1 = com.EjecutarSQL(data1, out res1,out pStError);
-                pDataOUT = res1;
-                return c1;
+                data = (object[])pDataIN;
+                c = com.EjecutarSQL(data, out res,out pStError);
+                pDataOUT = res;
+                return c;
             }
             catch (TimeoutException ex)
             {
